@@ -119,7 +119,7 @@ namespace FtpUploadClient
             foreach (var item in settings.SourceFile)
             {
                 filecountProgress++;
-                var uri2 = string.Format("{0}/{1}{2}", settings.Host, (settings.TargetFolder == "" ? "" : settings.TargetFolder + "/"), Path.GetFileName(item));
+                var uri2 = string.Format("{0}:{1}/{2}{3}", settings.Host, settings.Port, (settings.Dir == "" ? "" : settings.Dir + "/"), Path.GetFileName(item));
                 if (!uri2.ToLower().StartsWith("ftp://"))
                 {
                     uri2 = "ftp://" + uri2;

@@ -8,8 +8,6 @@ using System.IO;
 using System.Threading;
 
 using UpdaterComponents.Common;
-using UpdaterComponents.ShellCommands;
-using UpdaterComponents.Binding;
 
 namespace UpdaterAppWPF
 {
