@@ -96,7 +96,7 @@ namespace UpdaterAppWPF
 
     void que_OnUpgradeCompleted( bool bIsThereanyError)
     {
-        bIsUpgradeCompleted = bIsThereanyError;
+        bIsUpgradeCompleted = !bIsThereanyError;
         if (!bIsThereanyError)
         {
             CommonMethods.CleanUpIfAnyUndeletedData();

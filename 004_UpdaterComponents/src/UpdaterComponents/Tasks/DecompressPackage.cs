@@ -37,21 +37,21 @@ namespace UpdaterComponents.Tasks
             char[] splitter = {','};
             string[] sFilesToBeRetained = sUpdaterFiles.Split(splitter);
             foreach(string sFile in sFilesToBeRetained)
-            File.Delete("NewRelease" + @"\" + sFile);
+            File.Delete(Path.Combine("NewRelease", sFile));
             return true;
         }
 
         private  bool DeleteTheCompressedFile()
         {
             string sAppName = ConfigurationManager.AppSettings["ApplicationName"];
-            File.Delete("NewRelease" + @"\" + sAppName + ".zip");
+            File.Delete(Path.Combine("NewRelease", sAppName + ".zip"));
             return true;
         }
 
         private  bool DeCompress()
         {
             string sAppName = ConfigurationManager.AppSettings["ApplicationName"];
-            string zipToUnpack = @"NewRelease\" + sAppName + ".zip";
+            string zipToUnpack = Path.Combine("NewRelease", sAppName + ".zip");
             string unpackDirectory = "NewRelease";
             using (ZipFile zip = ZipFile.Read(zipToUnpack))
             {

@@ -33,7 +33,7 @@ namespace UpdaterComponents.Tasks
             string sAppName = ConfigurationManager.AppSettings["ApplicationName"];
             string sCurrentDir = Directory.GetCurrentDirectory();
             string sRootPath = Path.GetPathRoot(sCurrentDir);
-            string sSourceDir = Directory.GetCurrentDirectory() + @"\NewRelease";
+            string sSourceDir = Path.Combine(Directory.GetCurrentDirectory(), "NewRelease");
             return CommonMethods.CopyData(sSourceDir,sCurrentDir);
         }
 
