@@ -28,13 +28,18 @@ namespace Tests
 
         public QueProcessorTests()
         {
-            string sAppDir = Path.Combine(sRoot, "app");
+            string sAppDir = Path.Combine(sRoot, "client app");
             sServerDir = Path.Combine(sRoot, "server");
             Directory.CreateDirectory(sAppDir);
             Directory.CreateDirectory(sServerDir);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackUp.bat"), Path.Combine(sAppDir, "BackUp.bat"));
             File.WriteAllText(Path.Combine(sAppDir, "FtpUploadClient.exe"), "old");
             File.WriteAllText(Path.Combine(sServerDir, "release.txt"), "no zip");
+            using (ZipFile zip = new ZipFile())
+            {
+                zip.AddEntry("../FtpUploadClient.exe", "new");
+                zip.Save(Path.Combine(sServerDir, "climbing.zip"));
+            }
             Directory.SetCurrentDirectory(sAppDir);
         }
 
@@ -99,11 +104,15 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("missing.zip", "FtpUploadClient.zip", "Failed during download")]
-        [InlineData("release.txt", "FtpUploadClient.zip", "Failed during decompression")]
-        [InlineData("release.txt", "../x", "Failed during download")]
-        public void FailedTaskRollsBackAndLogs(string sSourceFile, string sName, string sLogLine)
+        [InlineData("missing.zip", "FtpUploadClient.zip", "Failed during download", false)]
+        [InlineData("release.txt", "FtpUploadClient.zip", "Failed during decompression", false)]
+        [InlineData("release.txt", "../x", "Failed during download", false)]
+        [InlineData("climbing.zip", "FtpUploadClient.zip", "Failed during decompression", false)]
+        [InlineData("release.txt", "FtpUploadClient.zip", "Failed during backup", true)]
+        public void FailedTaskRollsBackAndLogs(string sSourceFile, string sName, string sLogLine, bool bBackUpFails)
         {
+            if (bBackUpFails)
+                File.WriteAllText("BackUp.bat", "#!/bin/sh\nexit 1\n");
             RunUpdate(sSourceFile, sName);
 
             Assert.True(bIsThereanyError);

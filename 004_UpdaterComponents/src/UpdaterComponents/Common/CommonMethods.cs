@@ -42,13 +42,17 @@ namespace UpdaterComponents.Common
             {
                 Directory.CreateDirectory(sDest);
             }
-            Process myprocess = new Process();
-            myprocess.StartInfo.FileName = "BackUp.bat";
-             myprocess.StartInfo.Arguments = sSource + " " + sDest +" "+ sDrive; 
-            myprocess.StartInfo.UseShellExecute = false;
-            myprocess.StartInfo.CreateNoWindow = true;
-            myprocess.Start();
-            myprocess.WaitForExit();
+            using (Process myprocess = new Process())
+            {
+                myprocess.StartInfo.FileName = "BackUp.bat";
+                myprocess.StartInfo.Arguments = "\"" + sSource + "\" \"" + sDest + "\" " + sDrive;
+                myprocess.StartInfo.UseShellExecute = false;
+                myprocess.StartInfo.CreateNoWindow = true;
+                myprocess.Start();
+                myprocess.WaitForExit();
+                if (myprocess.ExitCode != 0)
+                    throw new IOException("BackUp.bat failed with exit code " + myprocess.ExitCode);
+            }
          return true;
         }
     }

@@ -55,6 +55,8 @@ namespace UpdaterComponents.Tasks
             string unpackDirectory = "NewRelease";
             using (ZipFile zip = ZipFile.Read(zipToUnpack))
             {
+                foreach (ZipEntry entry in zip)
+                    UpdateDownloader.GetDestinationPath(entry.FileName);
                 zip.ExtractAll(unpackDirectory, ExtractExistingFileAction.OverwriteSilently);
             }
             return true;

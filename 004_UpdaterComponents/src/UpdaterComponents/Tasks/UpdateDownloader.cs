@@ -53,7 +53,7 @@ namespace UpdaterComponents.Tasks
             }
         }
 
-        private static string GetDestinationPath(string sFileName)
+        internal static string GetDestinationPath(string sFileName)
         {
             string sBaseDir = Path.GetFullPath("NewRelease") + Path.DirectorySeparatorChar;
             string sDestFilePath = Path.GetFullPath(Path.Combine(sBaseDir, sFileName));
