@@ -187,6 +187,7 @@ namespace FtpUploadClient
                             }
                         }
                     }
+                    ftp.GetResponse().Close();
                 }
                 catch (Exception ex)
                 {

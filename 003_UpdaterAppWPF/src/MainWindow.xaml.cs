@@ -35,7 +35,7 @@ namespace UpdaterAppWPF
 
         /// <summary>
         /// Closing the window while work is still running aborts the worker. The failure box shows
-        /// whenever the completion flag is still false at close.
+        /// whenever the worker was started and the completion flag is still false at close.
         /// </summary>
         void MainWindow_Closed ( object sender , EventArgs e )
         {
@@ -45,7 +45,7 @@ namespace UpdaterAppWPF
                     t.Abort();
             }
 
-            if ( !bIsUpgradeCompleted )
+            if ( !bIsUpgradeCompleted && threadList.Count != 0 )
                 MessageBox.Show( "Upgrade Failure : Refer \"UpgradeLog.txt\" for further details" , "FtpUploadClient Upgrade Failure" , MessageBoxButton.OK , MessageBoxImage.Hand );
         }
 
@@ -84,6 +84,7 @@ namespace UpdaterAppWPF
         oQue.ProcessQue();
         oQue.WorkProgress -= new UpdaterApp.QueProcessor.WorkProgresshandler(que_WorkProgress);
         oQue.OnUpgradeCompleted -= new UpdaterApp.QueProcessor.UpgradeCompletedHandler(que_OnUpgradeCompleted);
+        oQue.IndicateTask -= new UpdaterApp.QueProcessor.IndicateTaskhandler(que_IndicateTask);
 
         this.Dispatcher.Invoke(new System.Action(() => { this.Close(); }));
     }
