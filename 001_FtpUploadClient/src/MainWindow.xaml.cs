@@ -50,7 +50,7 @@ namespace FtpUploadClient
 
             bw.WorkerReportsProgress = true;
             bw.WorkerSupportsCancellation = true;
-            bw.ProgressChanged += new ProgressChangedEventHandler(UploadProgressBar_ValueChanged);
+            bw.ProgressChanged += new ProgressChangedEventHandler(bw_ProgressChanged);
             bw.DoWork += new DoWorkEventHandler(FtpProgress_DoWork);
             bw.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bw_RunWorkerCompleted);
         }
@@ -105,7 +105,7 @@ namespace FtpUploadClient
             }
         }
 
-        private void UploadProgressBar_ValueChanged(object sender, ProgressChangedEventArgs e)
+        private void bw_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             UploadProgressBar.Value = Math.Min(UploadProgressBar.Maximum, e.ProgressPercentage);
             ProgressLabel.Content = e.UserState.ToString();
@@ -119,13 +119,13 @@ namespace FtpUploadClient
             foreach (var item in settings.SourceFile)
             {
                 filecountProgress++;
-                var uri2 = string.Format("{0}:{1}/{2}{3}", settings.Host, settings.Port, (settings.Dir == "" ? "" : settings.Dir + "/"), Path.GetFileName(item));
-                if (!uri2.ToLower().StartsWith("ftp://"))
+                var uri = string.Format("{0}:{1}/{2}{3}", settings.Host, settings.Port, (settings.Dir == "" ? "" : settings.Dir + "/"), Path.GetFileName(item));
+                if (!uri.ToLower().StartsWith("ftp://"))
                 {
-                    uri2 = "ftp://" + uri2;
+                    uri = "ftp://" + uri;
                 }
 
-                var ftp = (FtpWebRequest)WebRequest.Create(uri2);
+                var ftp = (FtpWebRequest)WebRequest.Create(uri);
                 ftp.UseBinary = true;
                 ftp.UsePassive = settings.Passive;
                 ftp.Method = WebRequestMethods.Ftp.UploadFile;
