@@ -28,7 +28,7 @@ namespace FtpUploadClient
 
             RegistryCheckBox.IsChecked = Contextmenue.IsRegistryKeySet();
 
-            string AppName = Assembly.GetExecutingAssembly().GetName().Name.ToString();
+            string AppName = Assembly.GetExecutingAssembly().GetName().Name;
             string Version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             this.Title = String.Format("{0} - Version: {1}   © Sam Sample", AppName, Version);
 
@@ -169,7 +169,7 @@ namespace FtpUploadClient
                                         status = String.Format("Transfering file {0} of {1} - Transferred {2} / {3}", filecountProgress, filecount, GetFileSize(numBytes), fileSize);
                                     }
 
-                                    bw.ReportProgress((int)((decimal)numBytes / (decimal)info.Length * 100), status);
+                                    bw.ReportProgress((int)((decimal)numBytes / info.Length * 100), status);
                                 }
                                 catch (Exception ex)
                                 {
@@ -234,11 +234,10 @@ namespace FtpUploadClient
             this.IsEnabled = true;
             if (settingsWindow.FtpSettings.isComplete())
             {
-                var fts = settingsWindow.FtpSettings;
                 if (!bw.IsBusy)
                 {
                     StartButton.Content = "Cancel";
-                    bw.RunWorkerAsync(fts);
+                    bw.RunWorkerAsync(settingsWindow.FtpSettings);
                 }
             }
 
@@ -246,8 +245,8 @@ namespace FtpUploadClient
 
         private void RegistryCheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            string AppName = Assembly.GetExecutingAssembly().GetName().Name.ToString();
-            string FilePath = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName.ToString();
+            string AppName = Assembly.GetExecutingAssembly().GetName().Name;
+            string FilePath = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName;
 
             Contextmenue.AddToConextmenue(AppName, FilePath + "\\" + AppName);
         }

@@ -34,7 +34,7 @@ namespace FtpUploadClient
         {
             try
             {
-                string FilePath = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName.ToString();
+                string FilePath = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName;
                 using (Stream stream = File.Open(FilePath + "\\ConnectionSettings.osl", FileMode.Create))
                 {
                     var serializer = new DataContractSerializer(typeof(FtpConnectionSettings));
@@ -52,7 +52,7 @@ namespace FtpUploadClient
         {
             try
             {
-                string FilePath = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName.ToString();
+                string FilePath = new FileInfo(Assembly.GetEntryAssembly().Location).DirectoryName;
                 using (Stream stream = File.Open(FilePath + "\\ConnectionSettings.osl", FileMode.Open))
                 {
                     var serializer = new DataContractSerializer(typeof(FtpConnectionSettings));
