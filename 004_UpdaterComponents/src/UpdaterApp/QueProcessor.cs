@@ -73,7 +73,6 @@ namespace UpdaterApp
         public void ProcessQue()
         {
             Queue<ITask> tempQue = new Queue<ITask>(m_lstTasks);
-            int iTaskCount = tempQue.Count;
             float fPercentage = 100 / tempQue.Count;
             float fProgressValue = 0;
             bool bStatus = false;

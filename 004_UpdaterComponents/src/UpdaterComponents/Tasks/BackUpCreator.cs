@@ -35,7 +35,6 @@ namespace UpdaterComponents.Tasks
 
         private bool TakeBackUp()
         {
-            string sAppName = ConfigurationManager.AppSettings["ApplicationName"];
             string sCurrentDir = Directory.GetCurrentDirectory();
             string sRootPath = Path.GetPathRoot(sCurrentDir);
             string sBackUpFolderName = sRootPath + "BackUp"+Guid.NewGuid().ToString();

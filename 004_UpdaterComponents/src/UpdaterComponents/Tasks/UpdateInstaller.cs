@@ -30,9 +30,7 @@ namespace UpdaterComponents.Tasks
 
         private bool ApplyUpdates()
         {
-            string sAppName = ConfigurationManager.AppSettings["ApplicationName"];
             string sCurrentDir = Directory.GetCurrentDirectory();
-            string sRootPath = Path.GetPathRoot(sCurrentDir);
             string sSourceDir = Path.Combine(Directory.GetCurrentDirectory(), "NewRelease");
             return CommonMethods.CopyData(sSourceDir,sCurrentDir);
         }
@@ -42,8 +40,6 @@ namespace UpdaterComponents.Tasks
             string sXmlFileName = ConfigurationManager.AppSettings["ReleasesXmlFile"];
             File.AppendAllText("UpgradeLog.txt", "Failed during Applying updates \n");
             string sCurrentDir = Directory.GetCurrentDirectory();
-            string sRootPath = Path.GetPathRoot(sCurrentDir);
-          string  sAppName = ConfigurationManager.AppSettings["ApplicationName"];
             string sDest = sCurrentDir;
             string sSrc = BackUpCreator.BackUpFolderName;
             CommonMethods.CopyData(sSrc, sDest);
